@@ -1,0 +1,11 @@
+using System.Web;
+
+
+public class DynamicControlDetails
+{
+    public string formcaption { get; set; }
+
+    public string formbindstring { get; set; }
+
+    public string errorhandling { get; set; }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+using System.Data.SqlClient;
+using Calleria.Tools.Common;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using System.Web.Services;
+using Calleria;
+using Calleria.Sales;
+
+namespace ObsaRen.ItemPicking
+{
+    public partial class ItemPicking : System.Web.UI.Page
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ObsaRen.ProductDownload
+{
+    public partial class ProductDownload
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
