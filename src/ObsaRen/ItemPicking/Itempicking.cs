@@ -11,6 +11,7 @@ using Newtonsoft.Json.Linq;
 using System.Web.Script.Services;
 using System.Web.Hosting;
 using System.Web.Script.Serialization;
+using CalleriaSoft.UtilityLibrary;
 
 
 namespace ObsaRen.ItemPicking

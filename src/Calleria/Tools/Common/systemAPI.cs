@@ -172,3 +172,16 @@ namespace Calleria.Tools.Common
         }
     }
 }
+
+namespace Calleria.Tools.Common
+{
+    public static class systemAPI
+    {
+        public enum serviceAction
+        {
+            start,
+            stop,
+            restart
+        }
+    }
+}

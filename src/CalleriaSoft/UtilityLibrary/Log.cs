@@ -1,0 +1,25 @@
+using System;
+using System.IO;
+
+namespace CalleriaSoft.UtilityLibrary
+{
+    public class Log
+    {
+        public enum LogFileName
+        {
+            ProductDownload,
+            ItemPicking,
+            PrescriptionUpload
+        }
+
+        /// <summary>
+        /// Appends a dated line to Log\&lt;name&gt;.log in the application's folder.
+        /// </summary>
+        public void WriteErrorLog(LogFileName logFileName, string message)
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory + "\\Log";
+            Directory.CreateDirectory(folder);
+            File.AppendAllText(folder + "\\" + logFileName + ".log", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + message + Environment.NewLine);
+        }
+    }
+}

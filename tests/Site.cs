@@ -1,0 +1,25 @@
+using System.Configuration;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Calleria.Tests
+{
+    /// <summary>
+    /// Calls a web service or page method of the started site as its callers do, and returns "d".
+    /// </summary>
+    public static class Site
+    {
+        public static readonly string Url = ConfigurationManager.AppSettings["SiteUrl"];
+
+        public static JToken Call(string path, object args = null)
+        {
+            using (WebClient client = new WebClient { Encoding = Encoding.UTF8 })
+            {
+                client.Headers["Content-Type"] = "application/json; charset=utf-8";
+                return JObject.Parse(client.UploadString(Url + path, JsonConvert.SerializeObject(args ?? new object())))["d"];
+            }
+        }
+    }
+}
