@@ -15,6 +15,8 @@ stop() { kill "${pids[@]}" 2>/dev/null; wait; }
 trap stop EXIT
 trap exit INT TERM
 
+python3 stubs/sqlserver.py 14333 "$RUN/calleria.db" &
+pids+=($!)
 MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$ROOT/src/" /socket=tcp:127.0.0.1:$FCGIPORT /logfile="$RUN/fastcgi.log" &
 pids+=($!)
 sed -e "s#__RUN__#$RUN#g" -e "s#__ROOT__#$ROOT/src#g" -e "s#__PORT__#$PORT#g" -e "s#__FCGIPORT__#$FCGIPORT#g" -e "s#__USER__#$(id -un)#g" scripts/nginx.conf > "$RUN/nginx.conf"
