@@ -21,7 +21,7 @@ class Bit(int):
     pass
 
 
-sqlite3.register_converter('bit', lambda b: Bit(int(b)))
+sqlite3.register_converter('bit', lambda b: Bit(b.strip().lower() in (b'1', b'true')))
 sqlite3.register_converter('decimal', lambda b: decimal.Decimal(b.decode()))
 sqlite3.register_converter('datetime', lambda b: datetime.datetime.fromisoformat(b.decode()))
 

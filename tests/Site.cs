@@ -3,6 +3,10 @@ using System.Net;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Xunit;
+
+// The tests share the started site's database, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Calleria.Tests
 {
@@ -20,6 +24,14 @@ namespace Calleria.Tests
                 client.Headers["Content-Type"] = "application/json; charset=utf-8";
                 return JObject.Parse(client.UploadString(Url + path, JsonConvert.SerializeObject(args ?? new object())))["d"];
             }
+        }
+
+        /// <summary>
+        /// The headerdata string the tablets send: the object in a one-element JSON array.
+        /// </summary>
+        public static string Header(object data)
+        {
+            return "[" + JsonConvert.SerializeObject(data) + "]";
         }
     }
 }
