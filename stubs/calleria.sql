@@ -190,3 +190,19 @@ go
 create procedure usp_get_preprint_mapped_system_name as
 select ppm_system_name systemname from preprint_printer_mapping where ppm_active = 1 order by ppm_system_name
 go
+
+-- Prescriptions: bills of the two companies by bill number or by bill date.
+create table company_master (cmp_id int, cmp_name nvarchar(100));
+insert into company_master values (1, 'Calleria Pharmacy'), (2, 'Calleria Pharmacy Branch');
+go
+
+create procedure usp_prescription_billno_list @billno, @fromdate, @todate as
+select cmp.cmp_name companyname, sh.sh_tranyear sh_Tranyear, sh.sh_billno || '_' || sh.sh_companyid || '_' || sh.sh_tranyear foldername,
+    cm.Cus_Name cus_name, cm.cus_mobile, sh.sh_billamount, cast(sh.sh_billno as text) billnumber, sh.sh_billdate
+from sales_header sh
+inner join Customer_Master cm on cm.Cus_Code = sh.sh_custcode
+inner join company_master cmp on cmp.cmp_id = sh.sh_companyid
+where (@billno <> '' and cast(sh.sh_billno as text) like '%' || @billno || '%')
+    or (@billno = '' and date(sh.sh_billdate) between @fromdate and @todate)
+order by sh.sh_billdate, sh.sh_companyid
+go

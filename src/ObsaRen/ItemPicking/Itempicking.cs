@@ -1035,7 +1035,7 @@ namespace ObsaRen.ItemPicking
                          result = "data:text/csv,";
                          break;
                      default:
-                         result = "data:image/jpg;base64";
+                         result = "data:image/jpg;base64,";
                          break;
 
                  }

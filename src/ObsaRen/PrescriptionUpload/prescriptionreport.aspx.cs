@@ -142,7 +142,7 @@ namespace ObsaRen.PrescriptionUpload
 
         private static bool IsInsideFolder(string basePath, string target)
         {
-            string baseDir = System.IO.Path.GetFullPath(basePath).TrimEnd('\\') + "\\";
+            string baseDir = System.IO.Path.GetFullPath(basePath).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
             return System.IO.Path.GetFullPath(target).StartsWith(baseDir, StringComparison.OrdinalIgnoreCase);
         }
 
