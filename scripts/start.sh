@@ -17,7 +17,9 @@ trap exit INT TERM
 
 python3 stubs/sqlserver.py 14333 "$RUN/calleria.db" &
 pids+=($!)
-MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$ROOT/src/" /socket=tcp:127.0.0.1:$FCGIPORT /logfile="$RUN/fastcgi.log" &
+python3 stubs/crm.py 8089 &
+pids+=($!)
+http_proxy=http://127.0.0.1:8089 no_proxy=127.0.0.1,localhost MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$ROOT/src/" /socket=tcp:127.0.0.1:$FCGIPORT /logfile="$RUN/fastcgi.log" &
 pids+=($!)
 sed -e "s#__RUN__#$RUN#g" -e "s#__ROOT__#$ROOT/src#g" -e "s#__PORT__#$PORT#g" -e "s#__FCGIPORT__#$FCGIPORT#g" -e "s#__USER__#$(id -un)#g" scripts/nginx.conf > "$RUN/nginx.conf"
 nginx -c "$RUN/nginx.conf" -p "$RUN" &

@@ -206,3 +206,25 @@ where (@billno <> '' and cast(sh.sh_billno as text) like '%' || @billno || '%')
     or (@billno = '' and date(sh.sh_billdate) between @fromdate and @todate)
 order by sh.sh_billdate, sh.sh_companyid
 go
+
+-- Product download: the installation's vertical, master tables and what the import writes.
+create table registration_master (rm_vertical_id int);
+insert into registration_master values (2);
+
+create table manufacturer_master (mfr_code int, mfr_name nvarchar(100), mfr_short_name nvarchar(20), mfr_companyid int);
+insert into manufacturer_master values (10, 'Sun Pharma', 'SUN', 1), (11, 'Cipla "Ltd"', 'CIP', 1), (12, 'Dabur\India', 'DAB', 2);
+
+create table category_master (cat_code int, cat_name nvarchar(100));
+insert into category_master values (1, 'Tablets'), (2, 'Syrups');
+
+create table drug_master (drug_id int, drug_name nvarchar(100), drug_scheduletype int);
+insert into drug_master values (1, 'Paracetamol', 0);
+
+create table hsn_master (hsn_id int, hsn_code nvarchar(20), hsn_desc nvarchar(100), hsn_taxrate decimal(18,2));
+go
+
+create procedure usp_Web_DefaProdImpTool_master_table_lov @lovid, @cmpid as
+select mfr_code code, mfr_name name, mfr_short_name shortname from manufacturer_master where @lovid = 'MFR' and mfr_companyid = @cmpid
+union all
+select cat_code, cat_name, '' from category_master where @lovid = 'CAT'
+go

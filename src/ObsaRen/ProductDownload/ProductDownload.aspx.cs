@@ -393,7 +393,7 @@ namespace ObsaRen.ProductDownload
 
                 string FinalString = "";
                 string parentPath = System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath;
-                string FilePaths = "Pharmacy_ProductDownload";
+                string FilePaths = "Pharmacy_ProductDownload.json";
 
                 string FinalPath = parentPath + "\\ProductDownload\\" + FilePaths;
                 if (File.Exists(FinalPath))
@@ -402,6 +402,7 @@ namespace ObsaRen.ProductDownload
                 }
 
                 DataTable dt = (DataTable)JsonConvert.DeserializeObject(FinalString, typeof(DataTable));
+                returnDataTable = dt;
             }
             catch (Exception ex)
             {
