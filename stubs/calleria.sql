@@ -228,3 +228,16 @@ select mfr_code code, mfr_name name, mfr_short_name shortname from manufacturer_
 union all
 select cat_code, cat_name, '' from category_master where @lovid = 'CAT'
 go
+
+-- Lists of values: each list's query with the placeholders the code replaces.
+create table lov_master (lov_id nvarchar(30), lov_query nvarchar(500), lov_orderby nvarchar(100), lov_groupby nvarchar(100));
+insert into lov_master values
+    ('CUSTOMER', 'Cus_Code code, Cus_Name name, cus_mobile mobile from Customer_Master where cus_companyid = <<companyid>> <<defaultcondition>>', 'Cus_Name', ''),
+    ('CUSTOMERCOUNT', 'cus_companyid company, count(*) customers from Customer_Master where cus_companyid = <<COMPANYCODE>> <<defaultcondition>>', '', ' group by cus_companyid'),
+    ('BATCH', 'bat_batchno batchno, bat_qty qty from batch_master where bat_product_code = <<PRODUCTCODE>> <<defaultcondition>>', 'bat_expiry', '');
+insert into Customer_Master values (5, 'Arun Traders', 'Erode', '9840000005', 2);
+go
+
+create procedure getlovquery @lovid, @param as
+select lov_query Query, lov_orderby Orderby, lov_groupby GroupByClm from lov_master where lov_id = @lovid
+go
