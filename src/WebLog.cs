@@ -8,8 +8,8 @@ public static class WebLog
     /// </summary>
     public static void writeLog(Exception ex, string page = null, string method = null)
     {
-        string folder = AppDomain.CurrentDomain.BaseDirectory + "\\Log";
+        string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
         Directory.CreateDirectory(folder);
-        File.AppendAllText(folder + "\\WebLog.log", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + page + " " + method + " " + ex + Environment.NewLine);
+        File.AppendAllText(Path.Combine(folder, "WebLog.log"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + page + " " + method + " " + ex + Environment.NewLine);
     }
 }

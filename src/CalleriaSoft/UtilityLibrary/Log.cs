@@ -17,9 +17,9 @@ namespace CalleriaSoft.UtilityLibrary
         /// </summary>
         public void WriteErrorLog(LogFileName logFileName, string message)
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory + "\\Log";
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
             Directory.CreateDirectory(folder);
-            File.AppendAllText(folder + "\\" + logFileName + ".log", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + message + Environment.NewLine);
+            File.AppendAllText(Path.Combine(folder, logFileName + ".log"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + message + Environment.NewLine);
         }
     }
 }

@@ -1,0 +1,62 @@
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using Calleria.Tools.Common;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Calleria.Tests
+{
+    public class PublicClassTests
+    {
+        private static int Reps()
+        {
+            return int.Parse(QueryExecuteObject.dataTable("select count(*) from rep_master").Rows[0][0].ToString());
+        }
+
+        [Fact]
+        public void VersionBackupAndRestoreOfTheDatabase()
+        {
+            Assert.Equal(2019, SQLAdmin.Database.SQLVersion());
+            int reps = Reps();
+            string backup = SQLAdmin.Database.TakeBackup(SQLAdmin.Database.BackupTypeFolder.RequestBackup, "test", false);
+            Assert.EndsWith("test_calleria_2019.bak", backup);
+            Assert.True(File.Exists(backup));
+
+            QueryExecuteObject.dataTable("insert into rep_master values (90, 'Temporary')");
+            SQLAdmin.Database.RestoreDatabase("calleria", backup);
+            Assert.Equal(reps, Reps());
+
+            QueryExecuteObject.dataTable("insert into rep_master values (91, 'Temporary')");
+            SQLAdmin.Database.SetupRestoreDatabase("calleria", backup);
+            Assert.Equal(reps, Reps());
+
+            Assert.Throws<SqlException>(() => SQLAdmin.Database.RestoreDatabase("calleria", backup + ".missing"));
+        }
+
+        [Fact]
+        public void DataContractToJsonWritesTheContractNames()
+        {
+            string json = new DataContractToJson().Convert(new objVerticalProductType { vpt_vm_id = 2, vpt_id = 1.5f, vpt_name = "Allopathy" }, typeof(objVerticalProductType));
+            JObject o = JObject.Parse(json);
+            Assert.Equal(2, (int)o["vpt_vm_id"]);
+            Assert.Equal(1.5, (double)o["vpt_id"]);
+            Assert.Equal("Allopathy", (string)o["vpt_name"]);
+            Assert.Equal(JTokenType.Null, o["Message"].Type);
+        }
+
+        [Fact]
+        public void UrlExistsOnlyWhenItAnswers()
+        {
+            Assert.True(weburl.Exists(Site.Url + "/ObsaRen/ItemPicking/ItemPicking.aspx", 500, 30000));
+            Assert.False(weburl.Exists(Site.Url + "/no-such-page.aspx", 500, 30000));
+        }
+
+        [Fact]
+        public void RunningProcessIsFound()
+        {
+            Assert.True(new Task().taskList(Process.GetCurrentProcess().ProcessName));
+            Assert.False(new Task().taskList("no-such-process-name"));
+        }
+    }
+}
