@@ -171,10 +171,7 @@ namespace Calleria.Tools.Common
             }
         }
     }
-}
 
-namespace Calleria.Tools.Common
-{
     public static class systemAPI
     {
         public enum serviceAction
