@@ -104,7 +104,6 @@ class SqlError(Exception):
 
 class Session:
     def __init__(self, path):
-        self.path = path
         self.con = sqlite3.connect(path, timeout=30, isolation_level=None, detect_types=sqlite3.PARSE_DECLTYPES,
                                    check_same_thread=False)
 
