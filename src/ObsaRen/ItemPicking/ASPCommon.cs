@@ -27,10 +27,8 @@ namespace ObsaRen
                     message.errormessage = "Tray " + values[3] + " Is Already Assigned To Another Bill..!";
                     return message;
                 }
-                if (Command(transaction, "update sales_item_picking_header set siph_barcode=@p3, siph_mtr_id=@p4, siph_user_id=@p5" + BillKeys, values).ExecuteNonQuery() == 0)
-                {
-                    Command(transaction, "insert into sales_item_picking_header (siph_sh_seqno, siph_sh_companyid, siph_sh_tranyear, siph_barcode, siph_mtr_id, siph_user_id) values (@p0, @p1, @p2, @p3, @p4, @p5)", values).ExecuteNonQuery();
-                }
+                Save(transaction, "update sales_item_picking_header set siph_barcode=@p3, siph_mtr_id=@p4, siph_user_id=@p5" + BillKeys,
+                    "insert into sales_item_picking_header (siph_sh_seqno, siph_sh_companyid, siph_sh_tranyear, siph_barcode, siph_mtr_id, siph_user_id) values (@p0, @p1, @p2, @p3, @p4, @p5)", values);
                 message.successmessage = "Tray Assigned SuccessFully..!";
                 return message;
             });
@@ -46,10 +44,8 @@ namespace ObsaRen
                 foreach (JObject o in JArray.Parse("[" + headerdata + "]"))
                 {
                     object[] values = { o["seqno"].ToString(), o["companyid"].ToString(), o["tranyear"].ToString(), o["sno"].ToString(), o["psids_id"].ToString(), o["modified_qty"].ToString() };
-                    if (Command(transaction, "update sales_item_picking_detail set sipd_psids_id=@p4, sipd_modified_qty=@p5 where sipd_sh_seqno=@p0 and sipd_sh_companyid=@p1 and sipd_sh_tranyear=@p2 and sipd_sd_sno=@p3", values).ExecuteNonQuery() == 0)
-                    {
-                        Command(transaction, "insert into sales_item_picking_detail (sipd_sh_seqno, sipd_sh_companyid, sipd_sh_tranyear, sipd_sd_sno, sipd_psids_id, sipd_modified_qty) values (@p0, @p1, @p2, @p3, @p4, @p5)", values).ExecuteNonQuery();
-                    }
+                    Save(transaction, "update sales_item_picking_detail set sipd_psids_id=@p4, sipd_modified_qty=@p5 where sipd_sh_seqno=@p0 and sipd_sh_companyid=@p1 and sipd_sh_tranyear=@p2 and sipd_sd_sno=@p3",
+                        "insert into sales_item_picking_detail (sipd_sh_seqno, sipd_sh_companyid, sipd_sh_tranyear, sipd_sd_sno, sipd_psids_id, sipd_modified_qty) values (@p0, @p1, @p2, @p3, @p4, @p5)", values);
                 }
                 return "Items Saved SuccessFully..!";
             });
@@ -78,6 +74,17 @@ namespace ObsaRen
                 cmd.Parameters.AddWithValue("@p" + i, values[i]);
             }
             return cmd;
+        }
+
+        /// <summary>
+        /// Runs the update and, when it changed no row, the insert, with the same values.
+        /// </summary>
+        internal static void Save(SqlTransaction transaction, string update, string insert, params object[] values)
+        {
+            if (Command(transaction, update, values).ExecuteNonQuery() == 0)
+            {
+                Command(transaction, insert, values).ExecuteNonQuery();
+            }
         }
 
         /// <summary>
