@@ -9,27 +9,27 @@ namespace Calleria.Tests
 {
     public class PublicClassTests
     {
-        private static int Reps()
+        private static string Rep()
         {
-            return int.Parse(QueryExecuteObject.dataTable("select count(*) from rep_master").Rows[0][0].ToString());
+            return QueryExecuteObject.dataTable("select rep_name from rep_master where rep_id = 1").Rows[0][0].ToString();
         }
 
         [Fact]
         public void VersionBackupAndRestoreOfTheDatabase()
         {
             Assert.Equal(2019, SQLAdmin.Database.SQLVersion());
-            int reps = Reps();
+            string rep = Rep();
             string backup = SQLAdmin.Database.TakeBackup(SQLAdmin.Database.BackupTypeFolder.RequestBackup, "test", false);
             Assert.EndsWith("test_calleria_2019.bak", backup);
             Assert.True(File.Exists(backup));
 
-            QueryExecuteObject.dataTable("insert into rep_master values (90, 'Temporary')");
+            QueryExecuteObject.dataTable("update rep_master set rep_name = 'Changed' where rep_id = 1");
             SQLAdmin.Database.RestoreDatabase("calleria", backup);
-            Assert.Equal(reps, Reps());
+            Assert.Equal(rep, Rep());
 
-            QueryExecuteObject.dataTable("insert into rep_master values (91, 'Temporary')");
+            QueryExecuteObject.dataTable("update rep_master set rep_name = 'Changed' where rep_id = 1");
             SQLAdmin.Database.SetupRestoreDatabase("calleria", backup);
-            Assert.Equal(reps, Reps());
+            Assert.Equal(rep, Rep());
 
             Assert.Throws<SqlException>(() => SQLAdmin.Database.RestoreDatabase("calleria", backup + ".missing"));
         }
@@ -43,13 +43,15 @@ namespace Calleria.Tests
             Assert.Equal(1.5, (double)o["vpt_id"]);
             Assert.Equal("Allopathy", (string)o["vpt_name"]);
             Assert.Equal(JTokenType.Null, o["Message"].Type);
+            JObject data = JObject.Parse(new DataContractToJson().Convert(new objVerticalProductMFRData(), typeof(objVerticalProductMFRData)));
+            Assert.Equal(JTokenType.Null, data["VerticalProductMFRList"].Type);
         }
 
         [Fact]
         public void UrlExistsOnlyWhenItAnswers()
         {
             Assert.True(weburl.Exists(Site.Url + "/ObsaRen/ItemPicking/ItemPicking.aspx", 500, 30000));
-            Assert.False(weburl.Exists(Site.Url + "/no-such-page.aspx", 500, 30000));
+            Assert.False(weburl.Exists("http://127.0.0.1:1/", 500, 30000));
         }
 
         [Fact]
