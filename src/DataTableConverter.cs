@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using System.Web.Script.Serialization;
 
 /// <summary>
@@ -17,11 +16,7 @@ public class DataTableConverter : JavaScriptConverter
 
     public override IDictionary<string, object> Serialize(object obj, JavaScriptSerializer serializer)
     {
-        DataTable dt = (DataTable)obj;
-        return new Dictionary<string, object>
-        {
-            { "Rows", dt.Rows.Cast<DataRow>().Select(dr => dt.Columns.Cast<DataColumn>().ToDictionary(c => c.ColumnName, c => dr.IsNull(c) ? null : dr[c])).ToList() }
-        };
+        return new Dictionary<string, object> { { "Rows", webcommon.DataTableRows((DataTable)obj, null) } };
     }
 
     public override object Deserialize(IDictionary<string, object> dictionary, Type type, JavaScriptSerializer serializer)

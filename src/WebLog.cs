@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using CalleriaSoft.UtilityLibrary;
 
 public static class WebLog
 {
@@ -8,8 +8,6 @@ public static class WebLog
     /// </summary>
     public static void writeLog(Exception ex, string page = null, string method = null)
     {
-        string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
-        Directory.CreateDirectory(folder);
-        File.AppendAllText(Path.Combine(folder, "WebLog.log"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + page + " " + method + " " + ex + Environment.NewLine);
+        Log.Append("WebLog", page + " " + method + " " + ex);
     }
 }

@@ -11,6 +11,14 @@ public static class webcommon
     /// </summary>
     public static string DataTableToJson(DataTable dt, List<string> columns)
     {
+        return JsonConvert.SerializeObject(DataTableRows(dt, columns));
+    }
+
+    /// <summary>
+    /// Each row as a dictionary of the named columns (all when columns is null), a database null as null.
+    /// </summary>
+    internal static List<Dictionary<string, object>> DataTableRows(DataTable dt, List<string> columns)
+    {
         List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
         foreach (DataRow dr in dt.Rows)
         {
@@ -19,12 +27,12 @@ public static class webcommon
             {
                 if (columns == null || columns.Contains(col.ColumnName))
                 {
-                    row[col.ColumnName] = dr[col];
+                    row[col.ColumnName] = dr.IsNull(col) ? null : dr[col];
                 }
             }
             rows.Add(row);
         }
-        return JsonConvert.SerializeObject(rows);
+        return rows;
     }
 
     /// <summary>

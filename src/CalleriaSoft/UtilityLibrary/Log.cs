@@ -17,9 +17,14 @@ namespace CalleriaSoft.UtilityLibrary
         /// </summary>
         public void WriteErrorLog(LogFileName logFileName, string message)
         {
+            Append(logFileName.ToString(), message);
+        }
+
+        internal static void Append(string name, string message)
+        {
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
             Directory.CreateDirectory(folder);
-            File.AppendAllText(Path.Combine(folder, logFileName + ".log"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + message + Environment.NewLine);
+            File.AppendAllText(Path.Combine(folder, name + ".log"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " " + message + Environment.NewLine);
         }
     }
 }
