@@ -257,10 +257,7 @@ def read_type(data, pos):
     t = data[pos]
     pos += 1
     if t in (0x26, 0x68, 0x6d, 0x6f, 0x2a):  # INTN, BITN, FLTN, DATETIMN, DATETIME2N
-        if t == 0x2a:
-            pos += 1  # scale
-        else:
-            pos += 1  # max length
+        pos += 1  # max length, or the scale of DATETIME2N
         n = data[pos]
         raw = data[pos + 1:pos + 1 + n]
         pos += 1 + n
