@@ -50,7 +50,10 @@ namespace Calleria.Tests
         [Fact]
         public void UrlExistsOnlyWhenItAnswers()
         {
-            Assert.True(weburl.Exists(Site.Url + "/ObsaRen/ItemPicking/ItemPicking.aspx", 500, 30000));
+            // Another name for the site, so that the limit of one connection to it holds back no other test.
+            string page = Site.Url.Replace("127.0.0.1", "localhost") + "/ObsaRen/ItemPicking/ItemPicking.aspx";
+            Assert.True(weburl.Exists(page, 1, 5000));
+            Assert.True(weburl.Exists(page, 1, 5000));
             Assert.False(weburl.Exists("http://127.0.0.1:1/", 500, 30000));
         }
 

@@ -84,6 +84,7 @@ namespace Calleria.Tools.Common
                 request.Timeout = RequestTimeOut.Equals(0) ? System.Threading.Timeout.Infinite : RequestTimeOut;
                 request.ReadWriteTimeout = RequestTimeOut.Equals(0) ? System.Threading.Timeout.Infinite : RequestTimeOut;
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                response.Close();
             }
             catch (WebException)
             {
