@@ -64,10 +64,10 @@ namespace Calleria.Tests
             Assert.False((bool)Site.Call(Page + "CheckExisitingJsonFile", new { headerdata = file }));
 
             Assert.True((bool)Site.Call(Page + "SaveJsonFile", new { headerdata = "{\"vpm_code\":1}", type = file }));
-            Assert.True((bool)Site.Call(Page + "SaveJsonFile", new { headerdata = "{\"vpm_code\":2}", type = file }));
+            Assert.True((bool)Site.Call(Page + "SaveJsonFile", new { headerdata = "{\"vpm_code\":2},{\"vpm_code\":3},", type = file }));
             Assert.True((bool)Site.Call(Page + "CheckExisitingJsonFile", new { headerdata = file }));
             JArray saved = JArray.Parse((string)Site.Call(Page + "ReadJsonFile", new { headerdata = file }));
-            Assert.Equal(new[] { 2, 1 }, saved.Select(t => (int)t["vpm_code"]));
+            Assert.Equal(new[] { 2, 3, 1 }, saved.Select(t => (int)t["vpm_code"]));
 
             Assert.True((bool)Site.Call(Page + "EmptySaveJsonFile", new { headerdata = "", type = file }));
             Assert.Equal("", ((string)Site.Call(Page + "ReadJsonFile", new { headerdata = file })).Trim());

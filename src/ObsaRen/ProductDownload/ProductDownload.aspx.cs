@@ -232,6 +232,7 @@ namespace ObsaRen.ProductDownload
                     }
                     else
                     {
+                        headerdata = headerdata.TrimEnd(',');
                         string filevaldata = (File.ReadAllText(FinalPath)).Trim();
                         if (filevaldata != "")
                         {
