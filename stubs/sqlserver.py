@@ -122,6 +122,8 @@ class Session:
                 values = dict(zip(names, args + [None] * (len(names) - len(args))))
                 for inner in split_statements(body):
                     out.append(self.execute(inner, values))
+            elif m and m.group(1).lower() in ('exec', 'execute') and not m.group(2).strip():
+                raise SqlError(102, "Incorrect syntax near '%s'." % m.group(1))
             elif m and m.group(1).lower() in ('exec', 'execute'):
                 raise SqlError(2812, "Could not find stored procedure '%s'." % stmt.split()[1])
             else:
