@@ -96,6 +96,10 @@ namespace Calleria.Tests
             JArray read = Items(1);
             Assert.Equal(new[] { "Short Supply", "Picked" }, read.Select(i => (string)i["psids_name"]));
             Assert.Equal(new[] { "8.00", "5.00" }, read.Select(i => (string)i["sd_modified_qty"]));
+
+            JObject refused = (JObject)Call("SavePickerItems", new { seqno = "1", companyid = "1", tranyear = "2024_2025", sno = "1", psids_id = "1", modified_qty = "abc" })[0];
+            Assert.NotEqual("", (string)refused["errormessage"]);
+            Assert.Equal("8.00", (string)Items(1)[0]["sd_modified_qty"]);
         }
 
         [Fact]

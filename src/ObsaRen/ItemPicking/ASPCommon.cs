@@ -43,7 +43,7 @@ namespace ObsaRen
             {
                 foreach (JObject o in JArray.Parse("[" + headerdata + "]"))
                 {
-                    object[] values = { o["seqno"].ToString(), o["companyid"].ToString(), o["tranyear"].ToString(), o["sno"].ToString(), o["psids_id"].ToString(), o["modified_qty"].ToString() };
+                    object[] values = { (int)o["seqno"], (int)o["companyid"], o["tranyear"].ToString(), (int)o["sno"], (int)o["psids_id"], (decimal)o["modified_qty"] };
                     Save(transaction, "update sales_item_picking_detail set sipd_psids_id=@p4, sipd_modified_qty=@p5 where sipd_sh_seqno=@p0 and sipd_sh_companyid=@p1 and sipd_sh_tranyear=@p2 and sipd_sd_sno=@p3",
                         "insert into sales_item_picking_detail (sipd_sh_seqno, sipd_sh_companyid, sipd_sh_tranyear, sipd_sd_sno, sipd_psids_id, sipd_modified_qty) values (@p0, @p1, @p2, @p3, @p4, @p5)", values);
                 }
