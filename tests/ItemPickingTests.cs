@@ -122,6 +122,8 @@ namespace Calleria.Tests
 
             JObject saved = (JObject)Call("SaveTempRackIDS", new { deviceid = "TAB03", rackids = "11,12" })[0];
             Assert.Equal("", (string)saved["errormessage"]);
+            JObject unknown = (JObject)Call("SaveTempRackIDS", new { deviceid = "TAB99", rackids = "11" })[0];
+            Assert.Equal("Device Not Found..!|", (string)unknown["errormessage"] + "|" + (string)unknown["successmessage"]);
             racks = Call("GetRackList", new { mtr_id = "TAB03" });
             Assert.Equal(new[] { "A1:True", "A2:True", "B1:False" }, racks.Select(r => (string)r["rack_name"] + ":" + (string)r["mapped"]));
         }
@@ -203,6 +205,8 @@ namespace Calleria.Tests
 
             JObject saved = (JObject)Call("SavePrinterSettings", new { deviceid = "TAB02", printername = "PRN-B" })[0];
             Assert.Equal("PrinterSettings Configured SuccessFully..!", (string)saved["successmessage"]);
+            JObject unknown = (JObject)Call("SavePrinterSettings", new { deviceid = "TAB99", printername = "PRN-B" })[0];
+            Assert.Equal("Device Not Found|", (string)unknown["errormessage"] + "|" + (string)unknown["successmessage"]);
             Assert.Equal("PRN-B", (string)Call("GetDeviceDetails", header).Single(d => (string)d["mtr_id"] == "TAB02")["mtr_printer_system_name"]);
         }
     }

@@ -54,13 +54,13 @@ namespace ObsaRen
         public object SaveTempRackIDs(string headerdata)
         {
             JObject o = JObject.Parse(headerdata);
-            return InTransaction(transaction => Command(transaction, "update mobile_tablet_register set mtr_rackids=@p1 where mtr_id=@p0 and mtr_app_id='SIP'", o["deviceid"].ToString(), o["rackids"].ToString()).ExecuteNonQuery() > 0 ? "Racks Saved SuccessFully..!" : "Device Not Found..!");
+            return InTransaction(transaction => Command(transaction, "update mobile_tablet_register set mtr_rackids=@p1 where mtr_id=@p0 and mtr_app_id='SIP'", o["deviceid"].ToString(), o["rackids"].ToString()).ExecuteNonQuery() > 0 ? "Racks Saved SuccessFully..!" : throw new Exception("Device Not Found..!"));
         }
 
         public object SavePrinterSettings(string headerdata)
         {
             JObject o = JObject.Parse(headerdata);
-            return InTransaction(transaction => Command(transaction, "update mobile_tablet_register set mtr_printer_system_name=@p1 where mtr_id=@p0 and mtr_app_id='SIP'", o["deviceid"].ToString(), o["printername"].ToString()).ExecuteNonQuery() > 0 ? "Sucess" : "Device Not Found");
+            return InTransaction(transaction => Command(transaction, "update mobile_tablet_register set mtr_printer_system_name=@p1 where mtr_id=@p0 and mtr_app_id='SIP'", o["deviceid"].ToString(), o["printername"].ToString()).ExecuteNonQuery() > 0 ? "Sucess" : throw new Exception("Device Not Found"));
         }
 
         /// <summary>
