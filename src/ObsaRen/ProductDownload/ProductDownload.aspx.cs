@@ -221,18 +221,18 @@ namespace ObsaRen.ProductDownload
                     string parentPath = System.Web.Hosting.HostingEnvironment.ApplicationPhysicalPath;
                     string FinalPath = JsonFilePath(parentPath, FilePaths);
 
+                    headerdata = headerdata.TrimEnd(',');
                     if (!File.Exists(FinalPath))
                     {
                         using (var TextWriterobj = File.Create(FinalPath))
                         {
-                            byte[] text = new UTF8Encoding(true).GetBytes("[" + headerdata.TrimEnd(',') + "]");
+                            byte[] text = new UTF8Encoding(true).GetBytes("[" + headerdata + "]");
 
                             TextWriterobj.Write(text, 0, text.Length);
                         }
                     }
                     else
                     {
-                        headerdata = headerdata.TrimEnd(',');
                         string filevaldata = (File.ReadAllText(FinalPath)).Trim();
                         if (filevaldata != "")
                         {
