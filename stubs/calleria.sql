@@ -115,7 +115,7 @@ inner join delivery_mode dm on dm.dm_id = sh.sh_deliverymode_id
 inner join rep_master rp on rp.rep_id = sh.sh_rep_id
 where sh.sh_companyid = (select mtr_companyid from mobile_tablet_register where mtr_id = @deviceid)
     and not exists (select 1 from sales_item_picking_header h where h.siph_sh_seqno = sh.sh_seqno and h.siph_sh_companyid = sh.sh_companyid and h.siph_sh_tranyear = sh.sh_tranyear)
-order by case when @isascending = 1 then sh.sh_billno else -sh.sh_billno end
+order by case when cast(@isascending as int) = 1 then sh.sh_billno else -sh.sh_billno end
 go
 
 create procedure usp_picking_filter_rep @mtr_id as

@@ -134,11 +134,11 @@ namespace ObsaRen.ItemPicking
 
                 string proceduename = GetProcedureName(headerdata);
 
-                string sProc = proceduename.Replace("#QS_deviceid", "'" + SqlText(deviceid) + "'").Replace("#QS_isascending", SqlText(isascending));
+                string sProc = proceduename.Replace("#QS_deviceid", "'" + SqlText(deviceid) + "'").Replace("#QS_isascending", "@p0");
 
                 string squery = "exec " + sProc;
                 
-                DataTable dt = SQLDT.dataTable(squery, SQLConnection.getServerConnection(500, ""), 500);
+                DataTable dt = SQLDT.dataTable(squery, SQLConnection.getServerConnection(500, ""), 500, isascending);
 
                  
 
