@@ -908,6 +908,10 @@ namespace ObsaRen.ItemPicking
                      string base64String = ((JObject)o)["Base64String"].ToString();
                      string Foldername = ((JObject)o)["Foldername"].ToString();
                      string[] fildername = Foldername.Split('φ');
+                     if (!PrescriptionUpload.prescriptionreport.IsInsideFolder(path, path + @"\" + fildername[2].Trim()))
+                     {
+                         throw new Exception("Invalid folder name.");
+                     }
                      CreateFolder(fildername[2].Trim());
 
                      string productimagepath = path + @"\" + fildername[2].Trim() + @"\";
@@ -1058,7 +1062,7 @@ namespace ObsaRen.ItemPicking
                  string Foldername = JObject.Parse(viewdata)["Foldername"].ToString();
                  string[] fildername = Foldername.Split('φ');
 
-                 if (fildername[2].Trim().Length > 0)
+                 if (fildername[2].Trim().Length > 0 && PrescriptionUpload.prescriptionreport.IsInsideFolder(path, path + @"\" + fildername[2].Trim()))
                  {
                      string productimagepath = path + @"\" + fildername[2].Trim();
 

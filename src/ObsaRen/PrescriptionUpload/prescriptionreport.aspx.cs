@@ -140,7 +140,7 @@ namespace ObsaRen.PrescriptionUpload
             return ics;
         }
 
-        private static bool IsInsideFolder(string basePath, string target)
+        internal static bool IsInsideFolder(string basePath, string target)
         {
             string baseDir = System.IO.Path.GetFullPath(basePath).TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
             return System.IO.Path.GetFullPath(target).StartsWith(baseDir, StringComparison.OrdinalIgnoreCase);
