@@ -48,6 +48,8 @@ namespace Calleria.Tests
             Upload(bill, "data:image/jpeg;base64," + Convert.ToBase64String(png));
             images = (JArray)Site.Call(Service + "LoadImage", new { headerdata = Site.Header(new { Foldername = bill }) });
             Assert.Equal("1004_1_2024_2025_1.jpeg", (string)images.Single()["filename"]);
+
+            Assert.NotEqual("", (string)Upload(bill, "data:image/png;base64,not an image")["errormessage"]);
         }
 
         [Fact]

@@ -262,7 +262,7 @@ namespace ObsaRen.ItemPicking
 
                         objbilldata.sh_companyid = dr["siph_sh_companyid"].ToString();
                         objbilldata.sh_tranyear = dr["siph_sh_tranyear"].ToString();
-                        objbilldata.siph_barcode = dr["siph_barcode"].ToString().Length > 22 ? dr["siph_barcode"].ToString().Substring(0, 20) : dr["siph_barcode"].ToString();
+                        objbilldata.siph_barcode = dr["siph_barcode"].ToString().Length > 20 ? dr["siph_barcode"].ToString().Substring(0, 20) : dr["siph_barcode"].ToString();
                         objbilldata.sh_seqno = dr["siph_sh_seqno"].ToString();
                         objbilldata.sh_billno = dr["siph_sh_billserial_billno"].ToString();
                         objbilldata.itemcount = dr["siph_itemcount"].ToString();
@@ -386,6 +386,7 @@ namespace ObsaRen.ItemPicking
             catch (Exception ex)
             {
                 new Log().WriteErrorLog(Log.LogFileName.ItemPicking, ex.Message);
+                throw;
             }
            
         }
@@ -975,10 +976,10 @@ namespace ObsaRen.ItemPicking
                      case "data:application/vnd.ms-excel;base64":
                          result = "xls";
                          break;
-                     case "text/html;base64":
+                     case "data:text/html;base64":
                          result = "html";
                          break;
-                     case "data:text/csv":
+                     case "data:text/csv;base64":
                          result = "csv";
                          break;
                      case "data:application/msword;base64":
@@ -1033,10 +1034,10 @@ namespace ObsaRen.ItemPicking
                          result = "data:application/msword;base64,";
                          break;
                      case "html":
-                         result = "text/html;base64,";
+                         result = "data:text/html;base64,";
                          break;
                      case "csv":
-                         result = "data:text/csv,";
+                         result = "data:text/csv;base64,";
                          break;
                      default:
                          result = "data:image/jpg;base64,";
@@ -1136,10 +1137,12 @@ namespace ObsaRen.ItemPicking
          {
              try
              {
-                 FileStream fileStream = new FileStream(imagePath, FileMode.Open, FileAccess.Read);
-                 byte[] bytes = new byte[fileStream.Length];
-                 fileStream.Read(bytes, 0, (int)fileStream.Length);
-                 fileStream.Close();
+                 byte[] bytes;
+                 using (FileStream fileStream = new FileStream(imagePath, FileMode.Open, FileAccess.Read))
+                 {
+                     bytes = new byte[fileStream.Length];
+                     fileStream.Read(bytes, 0, (int)fileStream.Length);
+                 }
 
                  string result = Convert.ToBase64String(bytes, 0, bytes.Length);
                  string finalresult = string.Empty;
@@ -1174,6 +1177,7 @@ namespace ObsaRen.ItemPicking
              catch (Exception ex)
              {
                  new Log().WriteErrorLog(Log.LogFileName.PrescriptionUpload, ex.Message);
+                 throw;
              }
 
 
