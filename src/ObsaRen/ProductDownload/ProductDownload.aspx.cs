@@ -36,17 +36,20 @@ namespace ObsaRen.ProductDownload
             string data = string.Empty;
             try
             {
-                WebClient client = new WebClient();
-                client.Headers["Content-type"] = "application/json";
-                client.Encoding = Encoding.UTF8;
+                using (WebClient client = new WebClient())
+                {
+                    client.Headers["Content-type"] = "application/json";
+                    client.Encoding = Encoding.UTF8;
 
-                System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                string url = "https://collection.example/BCWService.svc/sendcollectionreportmail/";
-                data = client.UploadString(url, "GET", "abc");
-                client.Dispose();
+                    System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
+                    string url = "https://collection.example/BCWService.svc/sendcollectionreportmail/";
+                    data = client.DownloadString(url);
+                }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log log = new Log();
+                log.WriteErrorLog(Log.LogFileName.ProductDownload, ex.Message);
             }
             return data;
         }
@@ -61,12 +64,13 @@ namespace ObsaRen.ProductDownload
                 string removeproductservicequery = "select rm_vertical_id from registration_master with(nolock)";
                 object verid = SQLCMD.executeScalar(removeproductservicequery, SQLConnection.getServerConnection(500, ""), 500);
 
-                WebClient client = new WebClient();
-                client.Headers["Content-type"] = "application/json";
-                client.Encoding = Encoding.UTF8;
-                string url = "http://crm.example/crmService.svc/VProductType/" + verid.ToString();
-                data = client.DownloadString(url);
-                client.Dispose();
+                using (WebClient client = new WebClient())
+                {
+                    client.Headers["Content-type"] = "application/json";
+                    client.Encoding = Encoding.UTF8;
+                    string url = "http://crm.example/crmService.svc/VProductType/" + verid.ToString();
+                    data = client.DownloadString(url);
+                }
             }
             catch (WebException ex)
             {
@@ -84,12 +88,13 @@ namespace ObsaRen.ProductDownload
             string data = "";
             try
             {
-                WebClient client = new WebClient();
-                client.Headers["Content-type"] = "application/json";
-                client.Encoding = Encoding.UTF8;
-                string url = "http://crm.example/crmService.svc/VProductMFRMaster";
-                data = client.UploadString(url, "POST", objdata);
-                client.Dispose();
+                using (WebClient client = new WebClient())
+                {
+                    client.Headers["Content-type"] = "application/json";
+                    client.Encoding = Encoding.UTF8;
+                    string url = "http://crm.example/crmService.svc/VProductMFRMaster";
+                    data = client.UploadString(url, "POST", objdata);
+                }
             }
             catch (WebException ex)
             {
@@ -107,12 +112,13 @@ namespace ObsaRen.ProductDownload
             string data = "";
             try
             {
-                WebClient client = new WebClient();
-                client.Headers["Content-type"] = "application/json";
-                client.Encoding = Encoding.UTF8;
-                string url = "http://crm.example/crmService.svc/VProductAllInfoData";
-                data = client.UploadString(url, "POST", objdata);
-                client.Dispose();
+                using (WebClient client = new WebClient())
+                {
+                    client.Headers["Content-type"] = "application/json";
+                    client.Encoding = Encoding.UTF8;
+                    string url = "http://crm.example/crmService.svc/VProductAllInfoData";
+                    data = client.UploadString(url, "POST", objdata);
+                }
             }
             catch (WebException ex)
             {
