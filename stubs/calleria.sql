@@ -212,7 +212,7 @@ create table registration_master (rm_vertical_id int);
 insert into registration_master values (2);
 
 create table manufacturer_master (mfr_code int, mfr_name nvarchar(100), mfr_short_name nvarchar(20), mfr_companyid int);
-insert into manufacturer_master values (10, 'Sun Pharma', 'SUN', 1), (11, 'Cipla "Ltd"', 'CIP', 1), (12, 'Dabur\India', 'DAB', 2);
+insert into manufacturer_master values (10, 'Sun Pharma', 'SUN', 1), (11, 'Cipla "Ltd"', 'CIP', 1), (12, 'Dabur\India', 'DAB', 2), (13, 'Himalaya', 'HIM', 3), (null, 'Zandu', 'ZAN', 3);
 
 create table category_master (cat_code int, cat_name nvarchar(100));
 insert into category_master values (1, 'Tablets'), (2, 'Syrups');

@@ -49,11 +49,14 @@ namespace Calleria.Tests
         public void MasterTableListOfValues()
         {
             JArray manufacturers = JArray.Parse((string)Site.Call(Page + "Get_MasterTable_LovDetails", new { headerdata = Site.Header(new { lovid = "MFR", cmpid = "2" }) }));
-            Assert.Equal("Dabur/India", (string)manufacturers.Single()["name"]);
+            Assert.Equal("Dabur\\India", (string)manufacturers.Single()["name"]);
             JArray company1 = JArray.Parse((string)Site.Call(Page + "Get_MasterTable_LovDetails", new { headerdata = Site.Header(new { lovid = "MFR", cmpid = "1" }) }));
-            Assert.Equal("Cipla Ltd", (string)company1[1]["name"]);
+            Assert.Equal("Cipla \"Ltd\"", (string)company1[1]["name"]);
             JArray categories = JArray.Parse((string)Site.Call(Page + "Get_MasterTable_LovDetails", new { headerdata = Site.Header(new { lovid = "CAT", cmpid = "1" }) }));
             Assert.Equal(new[] { 1, 2 }, categories.Select(c => (int)c["code"]));
+            JArray uncoded = JArray.Parse((string)Site.Call(Page + "Get_MasterTable_LovDetails", new { headerdata = Site.Header(new { lovid = "MFR", cmpid = "3" }) }));
+            Assert.Equal(13, (int)uncoded[0]["code"]);
+            Assert.Equal(JTokenType.Null, uncoded[1]["code"].Type);
         }
 
         [Fact]

@@ -170,17 +170,15 @@ namespace ObsaRen.ProductDownload
 
                             if (Col.DataType == typeof(int) || Col.DataType == typeof(Int64) || Col.DataType == typeof(decimal))
                             {
-                                Jsonstring += Row[Col.ColumnName].ToString();
+                                Jsonstring += Row.IsNull(Col) ? "null" : Row[Col.ColumnName].ToString();
                             }
                             else if (Col.DataType == typeof(string))
                             {
-                                string SlashD = @"\";
-                                string SlashDReplace = @"/";
-
-                                string SlashDcomma = "\"";
-                                string SlashDcommaReplace = "";
-
-                                Jsonstring += "\"" + Row[Col.ColumnName].ToString().Replace(SlashD, SlashDReplace).Replace(SlashDcomma, SlashDcommaReplace) + "\"";
+                                Jsonstring += JsonConvert.ToString(Row[Col.ColumnName].ToString());
+                            }
+                            else
+                            {
+                                Jsonstring += JsonConvert.SerializeObject(Row[Col.ColumnName]);
                             }
 
                             Jsonstring += ",";
