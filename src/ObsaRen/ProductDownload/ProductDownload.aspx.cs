@@ -240,11 +240,11 @@ namespace ObsaRen.ProductDownload
                         string filevaldata = (File.ReadAllText(FinalPath)).Trim();
                         if (filevaldata != "")
                         {
-                            headerdata = headerdata + "," + (File.ReadAllText(FinalPath)).Trim();
+                            headerdata = headerdata + "," + filevaldata.TrimStart('[').TrimEnd(']');
                         }
 
                         StreamWriter file = new StreamWriter(FinalPath);
-                        string value = "[" + headerdata.Replace("[", "").Replace("]", "").Trim() + "]";
+                        string value = "[" + headerdata.Trim() + "]";
                         file.WriteLine(value.Trim());
                         file.Close();
                     }
