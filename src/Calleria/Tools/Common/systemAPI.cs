@@ -101,8 +101,10 @@ namespace Calleria.Tools.Common
             {
                 serverName = serverName + "\\" + SQLInstanceName;
             }
-            terminalCommand = "osql -U " + QuoteArg(SQLUser) + " -P " + QuoteArg(SQLPassword) + " -S " + QuoteArg(serverName);
-            terminalCommand = terminalCommand + " -i " + "\"" + SQLFileName + "\"" + " -o " + "\"" + SQLOutputFileName + "\"";
+            // -P with no value makes osql take the password from OSQLPASSWORD, set for cmd below, so that it is
+            // neither in the batch file nor on a command line.
+            terminalCommand = "osql -U " + QuoteArg(SQLUser) + " -S " + QuoteArg(serverName);
+            terminalCommand = terminalCommand + " -i " + "\"" + SQLFileName + "\"" + " -o " + "\"" + SQLOutputFileName + "\"" + " -P";
 
             StreamWriter writer;
             writer = File.CreateText(BatFileName);
@@ -134,6 +136,7 @@ namespace Calleria.Tools.Common
             processInfo = new ProcessStartInfo("cmd.exe", "/c " + "\"" + BatFileName + "\"");
             processInfo.CreateNoWindow = true;
             processInfo.UseShellExecute = false;
+            processInfo.EnvironmentVariables["OSQLPASSWORD"] = SQLPassword ?? "";
             Process proc = Process.Start(processInfo);
             proc.WaitForExit();
             proc.Close();
