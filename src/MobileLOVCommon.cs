@@ -17,7 +17,7 @@ public class MobileLOVCommon
 
         try
         {
-            string data = headerdata.Replace("[", "").Replace("]", "");
+            string data = headerdata.Trim().TrimStart('[').TrimEnd(']');
 
             string pm_header_lovid = JObject.Parse(data)["lovid"].ToString();
 
@@ -51,7 +51,7 @@ public class MobileLOVCommon
                     string Query = @"select " + (int.Parse(top) > 0 ? "top " + top : "") + " " + ds.Tables[0].Rows[0]["Query"].ToString().Trim()
                         .Replace("<<COMPANYCODE>>", headcompany)
                         .Replace("<<defaultcondition>>", defaultcondition)
-                        .Replace("<<PRODUCTCODE>>", Qparams)
+                        .Replace("<<PRODUCTCODE>>", "@p0")
                         .Replace("<<companyid>>", headcompany).Replace("<<COMPANYID>>", headcompany);
 
                     string Orderby = string.Empty;
@@ -64,7 +64,7 @@ public class MobileLOVCommon
 
                     string query = Query + GroupByClm + Orderby;
 
-                    DataTable dt = QueryExecuteObject.dataTable(query);
+                    DataTable dt = QueryExecuteObject.dataTable(query, Qparams);
 
                     returnvalue = webcommon.DataTableToJson(dt, returncolumns);
                 }

@@ -5,9 +5,12 @@ using CalleriaSoft.UtilityLibrary;
 
 public static class QueryExecuteObject
 {
-    public static DataTable dataTable(string query)
+    /// <summary>
+    /// The query's rows from the main database, with the values as the parameters @p0, @p1, ...
+    /// </summary>
+    public static DataTable dataTable(string query, params object[] values)
     {
-        return dataTable(query, new WebConfigINI.DatabaseConnetionProperties().sqlConnectionStringBuilder);
+        return SQLDT.dataTable(query, new WebConfigINI.DatabaseConnetionProperties().sqlConnectionStringBuilder.ConnectionString, 500, values);
     }
 
     public static DataTable dataTable(string query, SqlConnectionStringBuilder builder)
