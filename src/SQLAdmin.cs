@@ -128,6 +128,7 @@ public static class SQLAdmin
 
         public static string TakeBackup(BackupTypeFolder backupTypeFolder, string PrefixBackpFileName, bool IncrementalBackup)
         {
+            SqlConnection sqlConnection = null;
             try
             {
                 WebConfigINI.DatabaseConnetionProperties dbconn = new WebConfigINI.DatabaseConnetionProperties();
@@ -136,7 +137,7 @@ public static class SQLAdmin
                 builder.UserID = dbconn.SAUserId;
                 builder.Password = dbconn.SAPassword;
 
-                SqlConnection sqlConnection = WEBSQLConnection.open(builder);
+                sqlConnection = WEBSQLConnection.open(builder);
 
                 object checkIfDatabaseExist = QueryExecuteObject.ExecuteScalar("select name from sys.databases where name='" + dbconn.Database + "'", builder);
 
@@ -167,7 +168,7 @@ public static class SQLAdmin
 
                     string bkFolder = webcommon.getEnvironmentPath() + "\\DatabaseBackup\\" + (backupTypeFolder == BackupTypeFolder.ServiceBackup ? "ServiceBackup" : "RequestBackup") + "\\" + DateTime.Now.ToString("ddd");
 
-                    string bkFile = bkFolder + "\\" + (PrefixBackpFileName.Trim().Length > 0 ? PrefixBackpFileName + "_" : "") + dbconn.Database + "_" + ver.ToString() + ".bak";
+                    string bkFile = bkFolder + "\\" + (PrefixBackpFileName.Trim().Length > 0 ? PrefixBackpFileName + "_" : "") + dbconn.Database + "_" + ver.ToString() + (IncrementalBackup ? "_diff" : "") + ".bak";
 
                     if (File.Exists(bkFile))
                     {
@@ -195,6 +196,10 @@ public static class SQLAdmin
             catch (Exception Ex)
             {
                 throw Ex;
+            }
+            finally
+            {
+                WEBSQLConnection.close(sqlConnection);
             }
         }
 

@@ -22,6 +22,9 @@ namespace Calleria.Tests
             string backup = SQLAdmin.Database.TakeBackup(SQLAdmin.Database.BackupTypeFolder.RequestBackup, "test", false);
             Assert.EndsWith("test_calleria_2019.bak", backup);
             Assert.True(File.Exists(backup));
+            string differential = SQLAdmin.Database.TakeBackup(SQLAdmin.Database.BackupTypeFolder.RequestBackup, "test", true);
+            Assert.NotEqual(backup, differential);
+            Assert.True(File.Exists(backup));
 
             QueryExecuteObject.dataTable("update rep_master set rep_name = 'Changed' where rep_id = 1");
             SQLAdmin.Database.RestoreDatabase("calleria", backup);
