@@ -58,7 +58,7 @@ namespace Calleria.Tests
             Assert.Contains("data-lov='CUSTOMER'", BindASPControls.ADDControls(Field("txt", "", "CUSTOMER")));
             Assert.Contains("value='Anand Kumar'", BindASPControls.ADDControls(Field("txt", "select Cus_Name from Customer_Master where Cus_Code = 1")));
             Assert.Contains("value='450.5'", BindASPControls.ADDControls(Field("num", "select sh_billamount from sales_header where sh_seqno = 1")));
-            Assert.Contains("<option value=1>Delivery</option><option value=2>Counter</option></select>", BindASPControls.ADDControls(Field("ddl", "select dm_id, dm_name from delivery_mode order by dm_id")));
+            Assert.Contains("<option value='1'>Delivery</option><option value='2'>Counter</option></select>", BindASPControls.ADDControls(Field("ddl", "select dm_id, dm_name from delivery_mode order by dm_id")));
             Assert.Contains("value='2024-06-01'", BindASPControls.ADDControls(Field("dtp", "select sh_billdate from sales_header where sh_seqno = 1")));
             Assert.Contains(" checked ", BindASPControls.ADDControls(Field("chk", "select 1")));
             Assert.DoesNotContain(" checked ", BindASPControls.ADDControls(Field("chk", "select 0")));

@@ -48,7 +48,7 @@ namespace Calleria.Sales
                         if (scriptName != "")
                         {
                             DataTable dtscript = QueryExecuteObject.dataTable(scriptName);
-                            datas = dtscript.Rows[0][0].ToString();
+                            datas = dtscript.Rows.Count > 0 ? dtscript.Rows[0][0].ToString() : "";
                         }
 
                         if (datas != "")
@@ -68,7 +68,7 @@ namespace Calleria.Sales
                     if (scriptName != "")
                     {
                         DataTable dtscript = QueryExecuteObject.dataTable(scriptName);
-                        datte = dtscript.Rows[0][0].ToString();
+                        datte = dtscript.Rows.Count > 0 ? dtscript.Rows[0][0].ToString() : "";
                     }
 
                     if (datte != "")
@@ -100,7 +100,7 @@ namespace Calleria.Sales
                             string text = dt.Columns[1].ColumnName;
                             foreach (DataRow item in dt.Rows)
                             {
-                                controls += "<option value=" + item[val].ToString() + ">" + item[text].ToString() + "</option>";
+                                controls += "<option value='" + item[val].ToString() + "'>" + item[text].ToString() + "</option>";
                             }
                         }
                         else
@@ -121,7 +121,7 @@ namespace Calleria.Sales
                     if (scriptName != "")
                     {
                         DataTable dtscript = QueryExecuteObject.dataTable(scriptName);
-                        datte = Convert.ToDateTime(dtscript.Rows[0][0]).ToString("yyyy-MM-dd");
+                        datte = dtscript.Rows.Count > 0 ? Convert.ToDateTime(dtscript.Rows[0][0]).ToString("yyyy-MM-dd") : "";
                     }
 
                     if (datte != "")
@@ -140,7 +140,7 @@ namespace Calleria.Sales
                     if (scriptName != "")
                     {
                         DataTable dtscript = QueryExecuteObject.dataTable(scriptName);
-                        string chkedvalue = dtscript.Rows[0][0].ToString();
+                        string chkedvalue = dtscript.Rows.Count > 0 ? dtscript.Rows[0][0].ToString() : "";
                         chkvar = chkedvalue == "1" ? "checked" : "";
 
                     }
