@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.Linq;
 
 namespace Calleria.Sales
@@ -38,23 +37,17 @@ namespace Calleria.Sales
                 return list;
             }
             DataRow dr = ds.Tables[0].Rows[0];
-            string condition = lov.lovqueryreplace + (lov.filtertext != "" ? " and " + lov.paramfiltercolumn + " like @filtertext" : "");
+            string condition = lov.lovqueryreplace + (lov.filtertext != "" ? " and " + lov.paramfiltercolumn + " like @p1" : "");
             string query = "select " + dr["Query"].ToString().Trim()
-                .Replace("<<COMPANYCODE>>", "@cmpid").Replace("<<companyid>>", "@cmpid").Replace("<<COMPANYID>>", "@cmpid")
+                .Replace("<<COMPANYCODE>>", "@p0").Replace("<<companyid>>", "@p0").Replace("<<COMPANYID>>", "@p0")
                 .Replace("<<defaultcondition>>", condition) + dr["GroupByClm"].ToString();
             if (dr["Orderby"].ToString() != "")
             {
-                query += " order by " + dr["Orderby"].ToString().Trim().Replace("<<companyid>>", "@cmpid");
+                query += " order by " + dr["Orderby"].ToString().Trim().Replace("<<companyid>>", "@p0");
             }
 
-            SqlCommand cmd = new SqlCommand(query, new SqlConnection(new WebConfigINI.DatabaseConnetionProperties().sqlConnectionStringBuilder.ConnectionString));
-            cmd.Parameters.AddWithValue("@cmpid", lov.cmpid);
-            cmd.Parameters.AddWithValue("@filtertext", lov.filtertext + "%");
-            DataTable dt = new DataTable();
-            using (cmd.Connection)
-            {
-                new SqlDataAdapter(cmd).Fill(dt);
-            }
+            // @p0 is the company, @p1 what the rows' paramfiltercolumn begins with.
+            DataTable dt = QueryExecuteObject.dataTable(query, lov.cmpid, lov.filtertext + "%");
 
             List<string> columns = lov.lovfilter == "" ? null : lov.lovfilter.Split(',').Select(c => c.Trim()).ToList();
             list.Add(new LovReturnValues
