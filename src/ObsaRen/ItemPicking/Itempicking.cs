@@ -148,9 +148,7 @@ namespace ObsaRen.ItemPicking
                     string filterwhere = filtervalues + " in(" + filterid + ")";
                   
 
-                    DataTable dtNew = dt.Select(filterwhere).CopyToDataTable();
-                    dt = new DataTable();
-                    dt = dtNew;
+                    dt = dt.Select(filterwhere).CopyToDataTable();
                 }
 
                 if (dt.Rows.Count > 0)
@@ -186,12 +184,8 @@ namespace ObsaRen.ItemPicking
         public List<ErrorMessage> TrayAssign(string headerdata)
         {
 
-            ErrorMessage objmessage = new ErrorMessage();
             List<ErrorMessage> objerrmsg = new List<ErrorMessage>();
-            objmessage.errormessage = "";
-            objmessage.successmessage = "";
-            string s = string.Empty;
-            objmessage = cls.SaveTrayAssign(headerdata.Replace("[", "").Replace("]", ""));
+            ErrorMessage objmessage = cls.SaveTrayAssign(headerdata.Replace("[", "").Replace("]", ""));
             objerrmsg.Add(objmessage);
             return objerrmsg;
             
@@ -343,7 +337,6 @@ namespace ObsaRen.ItemPicking
         {
 
             List<ErrorMessage> objerrmsg = new List<ErrorMessage>();
-            string s = string.Empty;
             ErrorMessage objmessage = new ErrorMessage();
             objmessage.errormessage = "";
             objmessage.successmessage = "";
@@ -380,7 +373,7 @@ namespace ObsaRen.ItemPicking
                 
                 string squery = "usp_refresh_sales_item_picking_detail " + SqlNumber(seqno) + "," + SqlNumber(companyid) + ",'" + SqlText(tranyear) + "'";
 
-                DataTable dt = SQLDT.dataTable(squery, SQLConnection.getServerConnection(500, ""), 500);
+                SQLDT.dataTable(squery, SQLConnection.getServerConnection(500, ""), 500);
 
             }
             catch (Exception ex)
@@ -508,7 +501,6 @@ namespace ObsaRen.ItemPicking
         {
 
             List<ErrorMessage> objerrmsg = new List<ErrorMessage>();
-            string s = string.Empty;
             ErrorMessage objmessage = new ErrorMessage();
             objmessage.errormessage = "";
             objmessage.successmessage = "";
@@ -906,8 +898,8 @@ namespace ObsaRen.ItemPicking
                  int count = 1;
                  foreach (JObject o in a)
                  {
-                     string base64String = ((JObject)o)["Base64String"].ToString();
-                     string Foldername = ((JObject)o)["Foldername"].ToString();
+                     string base64String = o["Base64String"].ToString();
+                     string Foldername = o["Foldername"].ToString();
                      string[] fildername = Foldername.Split('φ');
                      if (!PrescriptionUpload.prescriptionreport.IsInsideFolder(path, path + @"\" + fildername[2].Trim()))
                      {
@@ -919,7 +911,7 @@ namespace ObsaRen.ItemPicking
 
                      string[] arr_str = base64String.Split(',');
 
-                     string classname = GetFilextension(arr_str[0].ToString());
+                     string classname = GetFilextension(arr_str[0]);
 
                      if (count == 1)
                      {
@@ -937,7 +929,7 @@ namespace ObsaRen.ItemPicking
              }
              catch (Exception ex)
              {
-                 objerrinfo.errormessage = ex.Message.ToString();
+                 objerrinfo.errormessage = ex.Message;
                  new Log().WriteErrorLog(Log.LogFileName.PrescriptionUpload, ex.Message);
              }
              objerr.Add(objerrinfo);
@@ -1080,12 +1072,12 @@ namespace ObsaRen.ItemPicking
 
                              ImageClass objimg = new ImageClass();
                              string[] str = fs.Split('.');
-                             objimg.Base64String = ImageToBaseString(productimagepath + @"\" + fs, str[1].ToString());
+                             objimg.Base64String = ImageToBaseString(productimagepath + @"\" + fs, str[1]);
                              objimg.Foldername = headerdata;
                              objimg.filename = fs;
-                             objimg.fileextension = str[1].ToString();
+                             objimg.fileextension = str[1];
                              objimg.filepath = productimagepath + @"\" + fs;
-                             decimal filesize = Math.Round((decimal.Parse(f.Length.ToString()) / 1048576), 2);
+                             decimal filesize = Math.Round((decimal)f.Length / 1048576, 2);
                              objimg.filesize = filesize.ToString();
                              objimginfo.Add(objimg);
                          }
@@ -1144,14 +1136,7 @@ namespace ObsaRen.ItemPicking
                      fileStream.Read(bytes, 0, (int)fileStream.Length);
                  }
 
-                 string result = Convert.ToBase64String(bytes, 0, bytes.Length);
-                 string finalresult = string.Empty;
-
-                 string finaltype = GetDecodeFiletype(filetype);
-                 finalresult = finaltype + result;
-
-
-                 return finalresult;
+                 return GetDecodeFiletype(filetype) + Convert.ToBase64String(bytes, 0, bytes.Length);
              }
              catch (Exception ex)
              {
@@ -1203,12 +1188,11 @@ namespace ObsaRen.ItemPicking
          {
              try
              {
-                 string productimagepath = folder;
-                 string[] files = Directory.GetFiles(productimagepath);
+                 string[] files = Directory.GetFiles(folder);
                  foreach (string val in files)
                  {
 
-                     System.IO.FileInfo file = new System.IO.FileInfo(val);
+                     FileInfo file = new FileInfo(val);
                      if (file.Exists)
                      {
                          file.Delete();
