@@ -33,7 +33,7 @@ public class MobileLOVCommon
 
             string searchbycolumns = JObject.Parse(data)["searchbycolumns"].ToString();
 
-            string Qparams = JObject.Parse(data)["params"].ToString();
+            string productcode = JObject.Parse(data)["params"].ToString();
 
             //filter conditon
             if (filtertext.Length > 0) { defaultcondition += searchbycolumns.Replace("filter@", "'" + filtertext.Replace("'", "''") + "%'"); }
@@ -42,13 +42,13 @@ public class MobileLOVCommon
 
             if (pm_header_lovid != "")
             {
-                List<object> qparams = new List<object>();
-                qparams.Add(pm_header_lovid);
-                qparams.Add("");
-                DataSet ds = QueryExecuteObject.dataSet("getlovquery ", qparams);
+                List<object> lovqueryparams = new List<object>();
+                lovqueryparams.Add(pm_header_lovid);
+                lovqueryparams.Add("");
+                DataSet ds = QueryExecuteObject.dataSet("getlovquery ", lovqueryparams);
                 if (ds.Tables.Count > 0)
                 {
-                    string Query = @"select " + (int.Parse(top) > 0 ? "top " + top : "") + " " + ds.Tables[0].Rows[0]["Query"].ToString().Trim()
+                    string lovquery = @"select " + (int.Parse(top) > 0 ? "top " + top : "") + " " + ds.Tables[0].Rows[0]["Query"].ToString().Trim()
                         .Replace("<<COMPANYCODE>>", headcompany)
                         .Replace("<<defaultcondition>>", defaultcondition)
                         .Replace("<<PRODUCTCODE>>", "@p0")
@@ -62,9 +62,9 @@ public class MobileLOVCommon
 
                     string GroupByClm = ds.Tables[0].Rows[0]["GroupByClm"].ToString();
 
-                    string query = Query + GroupByClm + Orderby;
+                    string query = lovquery + GroupByClm + Orderby;
 
-                    DataTable dt = QueryExecuteObject.dataTable(query, Qparams);
+                    DataTable dt = QueryExecuteObject.dataTable(query, productcode);
 
                     returnvalue = webcommon.DataTableToJson(dt, returncolumns);
                 }

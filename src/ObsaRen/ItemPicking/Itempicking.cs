@@ -22,7 +22,7 @@ namespace ObsaRen.ItemPicking
     [ScriptService]
     public class Itempicking : System.Web.Services.WebService
     {
-        ASPCommon cls = new ASPCommon();
+        ASPCommon aspcommon = new ASPCommon();
 
         private static string SqlText(string value)
         {
@@ -185,7 +185,7 @@ namespace ObsaRen.ItemPicking
         {
 
             List<ErrorMessage> objerrmsg = new List<ErrorMessage>();
-            ErrorMessage objmessage = cls.SaveTrayAssign(headerdata.Replace("[", "").Replace("]", ""));
+            ErrorMessage objmessage = aspcommon.SaveTrayAssign(headerdata.Replace("[", "").Replace("]", ""));
             objerrmsg.Add(objmessage);
             return objerrmsg;
             
@@ -345,7 +345,7 @@ namespace ObsaRen.ItemPicking
             try
             {
                 string sinpara = headerdata.Replace("[", "").Replace("]", "");
-                object message = cls.SavePickerItems(sinpara);
+                object message = aspcommon.SavePickerItems(sinpara);
 
      
                 objmessage.successmessage = message.ToString();
@@ -508,7 +508,7 @@ namespace ObsaRen.ItemPicking
             try
             {
                 string sinpara = headerdata.Replace("[", "").Replace("]", "");
-                object message = cls.SaveTempRackIDs(sinpara);
+                object message = aspcommon.SaveTempRackIDs(sinpara);
 
 
                 objmessage.successmessage = message.ToString();
@@ -827,7 +827,7 @@ namespace ObsaRen.ItemPicking
              try
              {
                  string sinpara = headerdata.Replace("[", "").Replace("]", "");
-                 object message = this.cls.SavePrinterSettings(sinpara);
+                 object message = this.aspcommon.SavePrinterSettings(sinpara);
                  string stext = message.ToString().ToLower();
 
                  if (stext == "sucess")
@@ -900,18 +900,18 @@ namespace ObsaRen.ItemPicking
                  {
                      string base64String = o["Base64String"].ToString();
                      string Foldername = o["Foldername"].ToString();
-                     string[] fildername = Foldername.Split('φ');
-                     if (!PrescriptionUpload.prescriptionreport.IsInsideFolder(path, path + @"\" + fildername[2].Trim()))
+                     string[] folderparts = Foldername.Split('φ');
+                     if (!PrescriptionUpload.prescriptionreport.IsInsideFolder(path, path + @"\" + folderparts[2].Trim()))
                      {
                          throw new Exception("Invalid folder name.");
                      }
-                     CreateFolder(fildername[2].Trim());
+                     CreateFolder(folderparts[2].Trim());
 
-                     string productimagepath = path + @"\" + fildername[2].Trim() + @"\";
+                     string productimagepath = path + @"\" + folderparts[2].Trim() + @"\";
 
                      string[] arr_str = base64String.Split(',');
 
-                     string classname = GetFilextension(arr_str[0]);
+                     string fileextension = GetFilextension(arr_str[0]);
 
                      if (count == 1)
                      {
@@ -919,7 +919,7 @@ namespace ObsaRen.ItemPicking
 
                      }
 
-                     BaseStringConvertToImage(arr_str[1], fildername[2].Trim() + "_" + count + "." + classname + "", productimagepath);
+                     BaseStringConvertToImage(arr_str[1], folderparts[2].Trim() + "_" + count + "." + fileextension + "", productimagepath);
                      count++;
                  }
 
@@ -1053,11 +1053,11 @@ namespace ObsaRen.ItemPicking
              {
                  string viewdata = headerdata.Replace("[", "").Replace("]", "");
                  string Foldername = JObject.Parse(viewdata)["Foldername"].ToString();
-                 string[] fildername = Foldername.Split('φ');
+                 string[] folderparts = Foldername.Split('φ');
 
-                 if (fildername[2].Trim().Length > 0 && PrescriptionUpload.prescriptionreport.IsInsideFolder(path, path + @"\" + fildername[2].Trim()))
+                 if (folderparts[2].Trim().Length > 0 && PrescriptionUpload.prescriptionreport.IsInsideFolder(path, path + @"\" + folderparts[2].Trim()))
                  {
-                     string productimagepath = path + @"\" + fildername[2].Trim();
+                     string productimagepath = path + @"\" + folderparts[2].Trim();
 
                      string[] files = Directory.GetFiles(productimagepath);
 

@@ -61,8 +61,8 @@ namespace ObsaRen.ProductDownload
             string data = string.Empty;
             try
             {
-                string removeproductservicequery = "select rm_vertical_id from registration_master with(nolock)";
-                object verid = SQLCMD.executeScalar(removeproductservicequery, SQLConnection.getServerConnection(500, ""), 500);
+                string verticalidquery = "select rm_vertical_id from registration_master with(nolock)";
+                object verid = SQLCMD.executeScalar(verticalidquery, SQLConnection.getServerConnection(500, ""), 500);
 
                 using (WebClient client = new WebClient())
                 {
@@ -228,11 +228,11 @@ namespace ObsaRen.ProductDownload
                     headerdata = headerdata.TrimEnd(',');
                     if (!File.Exists(FinalPath))
                     {
-                        using (var TextWriterobj = File.Create(FinalPath))
+                        using (var fileStream = File.Create(FinalPath))
                         {
                             byte[] text = new UTF8Encoding(true).GetBytes("[" + headerdata + "]");
 
-                            TextWriterobj.Write(text, 0, text.Length);
+                            fileStream.Write(text, 0, text.Length);
                         }
                     }
                     else
