@@ -30,7 +30,7 @@ public class DataContractToJson
 
         string jsonString = streamReader.ReadToEnd();
         // This is the Json string.
-        return jsonString.ToString();
+        return jsonString;
     }
 }
 

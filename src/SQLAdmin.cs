@@ -145,14 +145,7 @@ public static class SQLAdmin
 
                 if (checkIfDatabaseExist.Equals(dbconn.Database))
                 {
-                    try
-                    {
-                        DataTable dtCheckDatabaseCorrupted = QueryExecuteObject.dataTable("select * from " + dbconn.Database + ".sys.tables", builder);
-                    }
-                    catch (Exception)
-                    {
-                        throw;
-                    }
+                    DataTable dtCheckDatabaseCorrupted = QueryExecuteObject.dataTable("select * from " + dbconn.Database + ".sys.tables", builder);
 
                     object val = QueryExecuteObject.ExecuteScalar("select databasepropertyex('" + dbconn.Database + "', 'Status')databasestatus_databasepropertyex", builder);
 

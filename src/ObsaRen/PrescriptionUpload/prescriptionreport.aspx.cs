@@ -52,7 +52,6 @@ namespace ObsaRen.PrescriptionUpload
                         try
                         {
                             string foldername = drow["foldername"].ToString();
-                            string udir = path + "\\" + foldername.Trim();
                             ics = ImageList(foldername);
                             if (ics.Count > 0)
                             {

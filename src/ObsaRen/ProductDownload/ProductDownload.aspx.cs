@@ -165,7 +165,7 @@ namespace ObsaRen.ProductDownload
                         Jsonstring += "{";
                         foreach (DataColumn Col in dt.Columns)
                         {
-                            Jsonstring += "\"" + Col.ColumnName.ToString() + "\"";
+                            Jsonstring += "\"" + Col.ColumnName + "\"";
                             Jsonstring += ":";
 
                             if (Col.DataType == typeof(int) || Col.DataType == typeof(Int64) || Col.DataType == typeof(decimal))
@@ -406,8 +406,7 @@ namespace ObsaRen.ProductDownload
                     FinalString = File.ReadAllText(FinalPath);
                 }
 
-                DataTable dt = (DataTable)JsonConvert.DeserializeObject(FinalString, typeof(DataTable));
-                returnDataTable = dt;
+                returnDataTable = JsonConvert.DeserializeObject<DataTable>(FinalString);
             }
             catch (Exception ex)
             {

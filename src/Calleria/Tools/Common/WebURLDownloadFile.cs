@@ -8,20 +8,20 @@ namespace Calleria.Tools.Common
     {
         public string getURLOnly(string downloadFileURL)
         {
-            string __URLOnly = "";
+            string urlOnly = "";
 
 
             string[] urlParts = downloadFileURL.Split('/');
 
             for (int i = 0; i < urlParts.Length - 1; i++)
             {
-                if (__URLOnly.Trim().Length > 0)
+                if (urlOnly.Trim().Length > 0)
                 {
-                    __URLOnly = __URLOnly + "/";
+                    urlOnly = urlOnly + "/";
                 }
-                __URLOnly = __URLOnly + urlParts[i];
+                urlOnly = urlOnly + urlParts[i];
             }
-            return __URLOnly;
+            return urlOnly;
         }
 
         /// <summary>
